@@ -1,13 +1,53 @@
 #pragma warning disable 1591
 
-namespace Tickets.UI
-{
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.1.99.94")]
-	public partial class Resource
-	{
+namespace Tickets.UI {
+	[System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.1.99.94")]
+	public partial class Resource {
+		
 		static Resource()
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+		
+		public partial class Attribute {
+			
+			static Attribute () {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Attribute() {
+			}
+		}
+		
+		public class Boolean {
+			
+			// aapt resource value: 0x7f040000
+			public const int abc_action_bar_embed_tabs = 2130968576;
+			
+			// aapt resource value: 0x7f040001
+			public const int abc_config_actionMenuItemAllCaps = 2130968577;
+
+			// aapt resource value: 0x7f040002
+			public const int mtrl_btn_textappearance_all_caps = 2130968578;
+
+			static Boolean () {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Boolean() {
+			}
+		}
+		
+		public partial class Style
+		{
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Style()
+			{
+			}
 		}
 	}
 }
