@@ -337,7 +337,7 @@ public class Receipt : ComponentBase
     {
         _success = null;
 
-        var barcode = (await GetScanResultsAsync()).FirstOrDefault();
+        var barcode = (await GetScanResultsAsync())?.FirstOrDefault();
         // A cancelled or empty scan leaves the previous QR code and receipt in place.
         if (barcode != default)
         {
@@ -357,7 +357,6 @@ public class Receipt : ComponentBase
         var popup = new QRScanner(true);
         var result = await Application.Current.MainPage.ShowPopupAsync(popup);
 
-        // When the result is null, FirstOrDefault in DoScanAsync would throw on it.
         return (ZXing.Net.Maui.BarcodeResult[])result;
     }
 
