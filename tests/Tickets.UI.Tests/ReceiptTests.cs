@@ -106,7 +106,7 @@ public class ReceiptTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task PhotoIsAddedResizedThenDeletedAndACancelledRetakeLeavesNone()
+    public async Task PhotoIsAddedResizedShownInTheModalDeletedAndACancelledRetakeLeavesNone()
     {
         Camera("receipt-1.png");
         var page = Start();
@@ -115,6 +115,10 @@ public class ReceiptTests : IAsyncLifetime
         await Click(page, "Pridať fotku");
         var photo = await new PictureTransformer().ResizeImageAndConvertToBase64Async(new FileResult(Environment.GetEnvironmentVariable("TICKETS_CAMERA")), 1500, 1500, false);
         Assert.Equal("data:image/png;base64," + photo, page.Find("img.max-h-24").GetAttribute("src"));
+        await page.Find("div.inset-0").ClickAsync(new());
+        Assert.False(page.Find("div.modal").HasAttribute("hidden"));
+        await Click(page, "Zatvoriť");
+        Assert.True(page.Find("div.modal").HasAttribute("hidden"));
         await Click(page, "Vymazať fotku");
         Assert.Empty(page.FindAll("img.max-h-24"));
 
