@@ -55,7 +55,8 @@ public class CameraBarcodeReaderView : View
     private void ReadFrame()
     {
         var path = Environment.GetEnvironmentVariable("TICKETS_CAMERA");
-        using var bitmap = File.Exists(path) ? SKBitmap.Decode(path)?.Copy(SKColorType.Bgra8888) : null;
+        using var decoded = File.Exists(path) ? SKBitmap.Decode(path) : null;
+        using var bitmap = decoded?.Copy(SKColorType.Bgra8888);
         if (bitmap is null || !Options.Formats.HasFlag(BarcodeFormat.QrCode))
         {
             return;
