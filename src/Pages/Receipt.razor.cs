@@ -78,7 +78,7 @@ public class Receipt : ComponentBase
         // The input is readonly and filled only by the scanner. The binder below still keeps
         // _model.QRCode in step if the value is changed through the DOM.
         builder.AddAttribute(13, "value", BindConverter.FormatValue(_model.QRCode));
-        builder.AddAttribute(14, "onchange", EventCallback.Factory.CreateBinder(this, new Action<string>(value => _model.QRCode = value), _model.QRCode));
+        builder.AddAttribute(14, "onchange", EventCallback.Factory.CreateBinder(this, value => _model.QRCode = value, _model.QRCode));
         builder.SetUpdatesAttributeName("value");
         builder.CloseElement();
         builder.CloseElement();
@@ -117,8 +117,7 @@ public class Receipt : ComponentBase
                 builder.AddMarkupContent(31, "<span>Počet položiek:</span>\r\n                            ");
                 builder.OpenElement(32, "span");
                 builder.AddAttribute(33, "class", "font-medium");
-                // Cast to object so the count goes through the object overload of AddContent.
-                builder.AddContent(34, (object)_receipt.Receipt.Items.Count);
+                builder.AddContent(34, _receipt.Receipt.Items.Count);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.AddMarkupContent(35, "\r\n                        ");
